@@ -1,0 +1,44 @@
+using BelveNex.Common.ComponentModel.TypeConverters;
+using BelveNex.Common.Metadata;
+using BelveNex.Plugins;
+using BelveNex.Plugins.Activities;
+using BelveNex.Plugins.Activities.Dialogs;
+using BelveNex.Plugins.Constructs;
+using System;
+using System.Windows.Forms;
+using BelveNex.Plugins.Terminal.Activities.Terminal;
+
+namespace BelveNex.Plugins.Terminal.Actions
+{
+    [Action(Tag = "amterminal", DefaultActivity = typeof(ConnectActivity))]
+    [ActionMetadata(TitleResource = "ActionTitleTerminal",
+                    DescriptionResource = "ActionDescriptionTerminal1",
+                    HelpId = 1005500,
+                    KeywordsResource = "KeywordsTerminal",
+                    ResourceClass = typeof(BelveNex.Resources.Plugins.Terminal.R),
+                    LicenseId = "0065D63A-7B2D-49C7-9777-15C0B626E5CA",
+                    LicenseNeeded = BelveNex.Plugins.LicenseType.Advanced)]
+
+    public class TerminalAction : ActionInfo
+    {
+        public override string CryptPassphrase
+        {
+            get
+            {
+                return "CRYPT_PASSPHRASE_PLACEHOLDER";
+            }
+        }
+
+        protected override Type[] GetActivityOrder()
+        {
+            Type[] activities = new Type[] { typeof(ConnectActivity),
+                                typeof(DisconnectActivity),
+                                typeof(SendTextActivity),
+                                typeof(GetTextActivity),
+                                typeof(WaitForActivity),
+                                typeof(ControlActivity)
+ };
+            return activities;
+        }
+    }
+}
