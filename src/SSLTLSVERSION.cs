@@ -1,5 +1,4 @@
 using BelveNex.Resources.Plugins.Terminal;
-using BelveNex.Utilities.UI.Attributes;
 
 namespace BelveNex.Plugins.Terminal
 {

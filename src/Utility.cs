@@ -1,6 +1,5 @@
 using BelveNex.Resources.Plugins;
 using BelveNex.Resources.Plugins.Terminal;
-using BelveNex.Plugins.UI.Selection;
 
 namespace BelveNex.Plugins.Terminal
 {

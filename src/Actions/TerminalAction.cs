@@ -1,9 +1,4 @@
-using BelveNex.Common.ComponentModel.TypeConverters;
-using BelveNex.Common.Metadata;
 using BelveNex.Plugins;
-using BelveNex.Plugins.Activities;
-using BelveNex.Plugins.Activities.Dialogs;
-using BelveNex.Plugins.Constructs;
 using System;
 using System.Windows.Forms;
 using BelveNex.Plugins.Terminal.Activities.Terminal;

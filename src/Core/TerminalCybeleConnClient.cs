@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using BelveNex.Plugins;
 using BelveNex.Plugins.Terminal.Constructs;
-using BelveNex.Plugins.Terminal.ViewModels;
 using BelveNex.Plugins.Terminal.UI;
 using BelveNex.Resources.Plugins.Terminal;
 

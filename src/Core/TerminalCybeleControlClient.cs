@@ -1,7 +1,6 @@
 using System.Windows;
 using BelveNex.Plugins;
 using BelveNex.Plugins.Terminal.Constructs;
-using BelveNex.Plugins.Terminal.ViewModels;
 using BelveNex.Plugins.Terminal.UI;
 using BelveNex.Resources.Plugins.Terminal;
 

@@ -3,11 +3,9 @@ using System.Security.Cryptography.X509Certificates;
 
 using Microsoft.Win32;
 
-using Rebex.Terminal;
 using Rebex.Net; 
 using Cybele.TNBridge;
 using BelveNex.Plugins;
-using BelveNex.Plugins.Activities;
 using BelveNex.Plugins.Terminal.Constructs;
 using BelveNex.Plugins.Terminal.UI;
 using BelveNex.Resources.Plugins;

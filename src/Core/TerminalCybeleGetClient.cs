@@ -4,7 +4,6 @@ using System.Text;
 
 using BelveNex.Plugins;
 using BelveNex.Plugins.Terminal.Constructs;
-using BelveNex.Plugins.Terminal.ViewModels;
 using BelveNex.Plugins.Terminal.UI;
 using BelveNex.Resources.Plugins.Terminal;
 namespace BelveNex.Plugins.Terminal.Core

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
-using Rebex.Terminal;
 using BelveNex.Resources.Plugins.Terminal;
 
 namespace BelveNex.Plugins.Terminal.Core

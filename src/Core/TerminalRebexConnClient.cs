@@ -5,7 +5,7 @@ using System.IO.Ports;
 using System.Text.RegularExpressions;
 using Rebex.TerminalEmulation;
 using Rebex.Net;
-using BelveNex.Resources.Plugins;
+using BelveNex.Resources.Plugins.Terminal;
 using BelveNex.Plugins.Terminal.Constructs;
 using BelveNex.Plugins.Terminal.UI;
 

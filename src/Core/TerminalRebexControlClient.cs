@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Rebex.TerminalEmulation;
 using Rebex.Net;
-using BelveNex.Resources.Plugins;
+using BelveNex.Resources.Plugins.Terminal;
 using BelveNex.Plugins.Terminal.Constructs;
 using BelveNex.Plugins.Terminal.UI;
 

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using Cybele.TNBridge;
 using BelveNex.Plugins.Terminal.Constructs;
 using BelveNex.Resources.Plugins;
-using Win32 = BelveNex.Win32;
 using BelveNex.Plugins.Terminal;
 namespace BelveNex.Plugins.Terminal.UI
 {

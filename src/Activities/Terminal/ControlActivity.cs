@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using BelveNex.Common.ExecutionEngine.Exceptions;
-using BelveNex.Core.Actions;
-using BelveNex.Core.Attributes;
 using BelveNex.Plugins.Terminal.Actions;
 using BelveNex.Plugins.Terminal.Binders.Terminal;
 using R = BelveNex.Resources.Plugins.Terminal.R;
@@ -14,7 +11,7 @@ namespace BelveNex.Plugins.Terminal.Activities.Terminal
         HelpId = 1005502,
         ResourceClass = typeof(R))]
     [LegacyActivity(ActionTag = "AMCONTROLTERM")]
-    [Core.Attributes.Activity(Id = "control", BelongsTo = typeof(TerminalAction), BinderType = typeof(ControlBinder))]
+    [Activity(Id = "control", BelongsTo = typeof(TerminalAction), BinderType = typeof(ControlBinder))]
     public class ControlActivity : ActivityInfo
     {
         public override void DeclareExceptions(IList<BelveNexException> exceptions)
