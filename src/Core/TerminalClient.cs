@@ -1,4 +1,5 @@
 using System;
+using BelveNex.Plugins.Terminal.Constructs;
 using BelveNex.Plugins.Terminal.UI;
 using Cybele.TNBridge;
 using Rebex.TerminalEmulation;
@@ -24,6 +25,28 @@ namespace BelveNex.Plugins.Terminal.Core
         {
             get { return cybeleTerminal; }
             set { cybeleTerminal = value; }
+        }
+
+        /// <summary>
+        /// The settings the session was connected with, kept by its dialog.
+        /// </summary>
+        public TerminalConstruct Settings
+        {
+            get { return rebexTerminal != null ? rebexTerminal.tminfo : cybeleTerminal.TerminalInfo; }
+        }
+
+        /// <summary>
+        /// The client a Connect step stored in the runtime's session table under this name; a name
+        /// not in the table raises SessionNotFound.
+        /// </summary>
+        public static TerminalClient FromSession(IRuntimeContext context, string sessionName)
+        {
+            object client = null;
+            if (sessionName == null || !context.Sessions.TryGetValue(sessionName, out client))
+            {
+                new HandleException(TerminalErrors.SessionNotFound).ThrowException();
+            }
+            return (TerminalClient)client;
         }
 
         /// <summary>

@@ -743,7 +743,7 @@ namespace BelveNex.Plugins.Terminal.Core
 			else if(uppescapeSequence == "F21")
 				SendRepeatedKeys(AidKey.PF21, numOfrepeat);
 			else if(uppescapeSequence == "F22")
-				SendRepeatedKeys(AidKey.PF21, numOfrepeat);
+				SendRepeatedKeys(AidKey.PF22, numOfrepeat);
 			else if(uppescapeSequence == "F23")
 				SendRepeatedKeys(AidKey.PF23, numOfrepeat);
 			else if(uppescapeSequence == "F24")

@@ -39,6 +39,7 @@ namespace BelveNex.Plugins.Terminal.Core
             CybeleTerminal.TerminalInfo.WaitFor = binder.WaitFor;
             CybeleTerminal.TerminalInfo.text = binder.text;
             CybeleTerminal.TerminalInfo.bCaseSensitive = binder.bCaseSensitive;
+            CaseSensitive = binder.bCaseSensitive;
             CybeleTerminal.TerminalInfo.bWait_RegEx = binder.bWait_RegEx;
             CybeleTerminal.TerminalInfo.WaitScope = binder.WaitScope;
 

@@ -90,6 +90,7 @@ namespace BelveNex.Plugins.Terminal.Core
             }
 
             String strIPnPort = RebexTerminal.tminfo.hostname + ":" + RebexTerminal.tminfo.port;
+            RebexTerminal.IPnPort = strIPnPort;
             RebexTerminal.SetMainWndStatus(strIPnPort);
 
             // Show is called before collapsing so the window exists even when it is meant to stay

@@ -78,6 +78,9 @@ namespace BelveNex.Plugins
         }
 
         public abstract void DescribeStep(DescribeStepArgs args);
+
+        /// <summary>Runs a step: the host calls it with the step's loaded binder.</summary>
+        public abstract void Run(GenericBinder binder, IRuntimeContext context);
     }
 
     public class DescribeStepArgs
@@ -140,6 +143,12 @@ namespace BelveNex.Plugins
         void PumpMessages();
 
         bool IsTaskAborting { get; }
+
+        /// <summary>The task's open sessions by name.</summary>
+        IDictionary<string, object> Sessions { get; }
+
+        /// <summary>Gives a step's result to the task's variable of that name.</summary>
+        void SetVariable(string name, string value);
     }
 
     public class BelveNexException : Exception

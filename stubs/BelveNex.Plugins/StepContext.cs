@@ -1,6 +1,7 @@
 // Stand-in for the automation host's plug-in SDK: the context the host hands a step, both while the
 // designer loads and saves it (IContext) and while it runs (IRuntimeContext).
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -18,9 +19,19 @@ namespace BelveNex.Plugins
             Info = info;
         }
 
-        public ActivityInfo Info { get; private set; }
+        /// <summary>The activity of the step at hand.</summary>
+        public ActivityInfo Info { get; set; }
 
         public bool IsTaskAborting { get; set; }
+
+        public IDictionary<string, object> Sessions { get; } = new Dictionary<string, object>();
+
+        public IDictionary<string, string> Variables { get; } = new Dictionary<string, string>();
+
+        public void SetVariable(string name, string value)
+        {
+            Variables[name] = value;
+        }
 
         public void PumpMessages()
         {

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq.Expressions;
 
 using BelveNex.Plugins.Terminal.Actions;
 using BelveNex.Plugins.Terminal.Activities.Terminal;
 using BelveNex.Plugins.Terminal.Binders.Terminal;
+using BelveNex.Plugins.Terminal.Constructs;
+using BelveNex.Plugins.Terminal.Core;
 using BelveNex.Resources.Plugins.Terminal;
 
 namespace BelveNex.Plugins.Terminal.Activities.Terminal
@@ -89,6 +92,65 @@ namespace BelveNex.Plugins.Terminal.Activities.Terminal
                     sb.AppendFormat(R.ActivitySDTerminalConnectCOM, p.ConnectionType, p.BaudRate.GetLabel(), parityValue,
                                 p.DataBit.GetLabel(), p.StopBit.GetLabel(), flowControlValue, p.SessionName);
                     break;
+            }
+        }
+
+        /// <summary>
+        /// Opens the session in the emulator its emulation needs and keeps the connected client in
+        /// the session table under the session name.
+        /// </summary>
+        public override void Run(GenericBinder binder, IRuntimeContext context)
+        {
+            var p = (ConnectBinder)binder;
+            if (string.IsNullOrEmpty(p.SessionName))
+            {
+                new HandleException(TerminalErrors.InvalidSessoinName).ThrowException();
+            }
+            if (context.Sessions.ContainsKey(p.SessionName))
+            {
+                new HandleException(TerminalErrors.SessionNameUse).ThrowException();
+            }
+            if (p.IsLog && !p.IsOverwriteLog && File.Exists(p.LogFile))
+            {
+                throw new ActivityException(TerminalErrors.FileAlreadyExists, R.ErrorFileAlreadyExist);
+            }
+            var arg = new TerminalConstruct
+            {
+                sessionname = p.SessionName,
+                ConnectionType = p.ConnectionType,
+                hostname = p.HostName,
+                port = p.Port,
+                username = p.UserName,
+                password = p.Password ?? string.Empty,
+                databit = p.DataBit,
+                stopbit = p.StopBit,
+                parity = p.Parity,
+                baudrate = p.BaudRate,
+                flowCtrl = p.FlowControl,
+                bShowTerminal = p.bchbShowTerminal,
+                emulation = p.Emulation,
+                resourcename = p.ResourceName,
+                Prompt = p.Prompt,
+                bchbPromptisre = p.bchbPromptisre,
+                bWaitPrompt = p.bchbWaitforprompt,
+                Timeout = p.Timeout,
+                Measure = p.Measure,
+                logfile = p.LogFile,
+                IsOverwriteLog = p.IsOverwriteLog
+            };
+            if (p.Emulation == Emulations.TN3270 || p.Emulation == Emulations.TN5250)
+            {
+                arg.emultype = EmulatorType.Cybele;
+                var client = new TerminalCybeleConnClient(arg, context);
+                client.Connect(context);
+                context.Sessions[p.SessionName] = client;
+            }
+            else
+            {
+                arg.emultype = EmulatorType.Rebex;
+                var client = new TerminalRebexConnClient(arg, context);
+                client.Connect(context);
+                context.Sessions[p.SessionName] = client;
             }
         }
     }

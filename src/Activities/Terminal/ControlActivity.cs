@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using BelveNex.Plugins.Terminal.Actions;
 using BelveNex.Plugins.Terminal.Binders.Terminal;
+using BelveNex.Plugins.Terminal.Constructs;
+using BelveNex.Plugins.Terminal.Core;
 using R = BelveNex.Resources.Plugins.Terminal.R;
 
 namespace BelveNex.Plugins.Terminal.Activities.Terminal
@@ -43,6 +46,40 @@ namespace BelveNex.Plugins.Terminal.Activities.Terminal
                 case ControlActions.GetCursor:
                     step.AppendFormat(R.ActivitySDTerminalControlGetCursor, binder.SessionName);
                     break;
+            }
+        }
+
+        /// <summary>
+        /// Applies the step's action to the session; Get Cursor puts the row and the column into the
+        /// variables the step names.
+        /// </summary>
+        public override void Run(GenericBinder binder, IRuntimeContext context)
+        {
+            var p = (ControlBinder)binder;
+            TerminalClient session = TerminalClient.FromSession(context, p.SessionName);
+            var arg = new TerminalConstruct { ControlAction = p.ControlAction };
+            if (p.ControlAction == ControlActions.SetCursor)
+            {
+                arg.cursorRow = Convert.ToInt32(p.CursorRow);
+                arg.cursorCol = Convert.ToInt32(p.CursorCol);
+            }
+            int row, col;
+            if (session.Settings.emultype == EmulatorType.Rebex)
+            {
+                new TerminalRebexControlClient(arg, session.RebexTerminal).Control(context);
+                row = session.RebexTerminal.cs.cursorrow;
+                col = session.RebexTerminal.cs.cursorcol;
+            }
+            else
+            {
+                new TerminalCybeleControlClient(arg, session.CybeleTerminal).Control(context);
+                row = session.CybeleTerminal.CurRow;
+                col = session.CybeleTerminal.CurCol;
+            }
+            if (p.ControlAction == ControlActions.GetCursor)
+            {
+                context.SetVariable(p.CursorRow, row.ToString());
+                context.SetVariable(p.CursorCol, col.ToString());
             }
         }
     }

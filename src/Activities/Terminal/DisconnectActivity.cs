@@ -1,8 +1,11 @@
 using BelveNex.Plugins.Terminal.Actions;
 using BelveNex.Plugins.Terminal.Activities.Terminal;
 using BelveNex.Plugins.Terminal.Binders.Terminal;
+using BelveNex.Plugins.Terminal.Constructs;
+using BelveNex.Plugins.Terminal.Core;
 using BelveNex.Resources.Plugins.Terminal;
 using System.Collections.Generic;
+using System.IO;
 
 
 namespace BelveNex.Plugins.Terminal.Activities.Terminal
@@ -40,6 +43,34 @@ namespace BelveNex.Plugins.Terminal.Activities.Terminal
             var p = args.Binder as DisconnectBinder;
             var sb = args.Builder;
             sb.AppendFormat(R.ActivitySDTerminalDisconnect, p.SessionName);
+        }
+
+        /// <summary>
+        /// Writes the session's log when it has a log file, closes the session and takes it out of
+        /// the session table.
+        /// </summary>
+        public override void Run(GenericBinder binder, IRuntimeContext context)
+        {
+            var p = (DisconnectBinder)binder;
+            TerminalClient session = TerminalClient.FromSession(context, p.SessionName);
+            TerminalConstruct info = session.Settings;
+            if (!string.IsNullOrEmpty(info.logfile))
+            {
+                if (!info.IsOverwriteLog && File.Exists(info.logfile))
+                {
+                    throw new ActivityException(TerminalErrors.FileAlreadyExists, R.ErrorFileAlreadyExist);
+                }
+                session.CreateLog(info.emultype);
+            }
+            if (info.emultype == EmulatorType.Rebex)
+            {
+                new TerminalRebexDiscClient(info, session.RebexTerminal).Disconnect(context);
+            }
+            else
+            {
+                new TerminalCybeleDiscClient(info, session.CybeleTerminal).Disconnect(context);
+            }
+            context.Sessions.Remove(p.SessionName);
         }
     }
 }

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using BelveNex.Plugins.Terminal.Binders.Terminal;
+using BelveNex.Plugins.Terminal.Constructs;
+using BelveNex.Plugins.Terminal.Core;
 using BelveNex.Resources.Plugins;
 using BelveNex.Resources.Plugins.Terminal;
 
@@ -65,6 +67,33 @@ namespace BelveNex.Plugins.Terminal.Activities.Terminal
 
 
             }
+        }
+
+        /// <summary>
+        /// Reads the text the step asks for from the session into the step's variable.
+        /// </summary>
+        public override void Run(GenericBinder binder, IRuntimeContext context)
+        {
+            var p = (GetTextBinder)binder;
+            TerminalClient session = TerminalClient.FromSession(context, p.SessionName);
+            var arg = new TerminalConstruct
+            {
+                GetTextType = p.GetTextType,
+                sline = Convert.ToInt32(p.Line),
+                brow = Convert.ToInt32(p.BeginningRow),
+                bcol = Convert.ToInt32(p.BeginningColumn),
+                erow = Convert.ToInt32(p.EndingRow),
+                ecol = Convert.ToInt32(p.EndingColumn)
+            };
+            if (session.Settings.emultype == EmulatorType.Rebex)
+            {
+                new TerminalRebexGetClient(arg, session.RebexTerminal).GetText(context);
+            }
+            else
+            {
+                new TerminalCybeleGetClient(arg, session.CybeleTerminal).GetText(context);
+            }
+            context.SetVariable(p.Variable, session.Settings.text);
         }
     }
 }

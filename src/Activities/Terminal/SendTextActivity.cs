@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows;
 using BelveNex.Plugins.Terminal.Binders.Terminal;
+using BelveNex.Plugins.Terminal.Constructs;
+using BelveNex.Plugins.Terminal.Core;
 using BelveNex.Resources.Plugins;
 using BelveNex.Resources.Plugins.Terminal;
 
@@ -46,6 +48,31 @@ namespace BelveNex.Plugins.Terminal.Activities.Terminal
 			// The summary shows the binder's Text as it stands; for protected text that is the
 			// mask, not the decrypted value.
 			sb.AppendFormat(R.ActivitySDTerminalSendText, binder.SessionName, binder.Text);
+		}
+
+		/// <summary>
+		/// Sends the step's text, decrypted when it is protected, to the session.
+		/// </summary>
+		public override void Run(GenericBinder binder, IRuntimeContext context)
+		{
+			var p = (SendTextBinder)binder;
+			TerminalClient session = TerminalClient.FromSession(context, p.SessionName);
+			var arg = new TerminalConstruct
+			{
+				text = p.RTempProtectedText,
+				promptWaitType = p.PromptWaitType,
+				Scope = p.Scope,
+				Timeout = p.Timeout,
+				Measure = p.Measure
+			};
+			if (session.Settings.emultype == EmulatorType.Rebex)
+			{
+				new TerminalRebexSendClient(arg, session.RebexTerminal).SendText(context);
+			}
+			else
+			{
+				new TerminalCybeleSendClient(arg, session.CybeleTerminal).SendText(context);
+			}
 		}
 	}
 }

@@ -1,8 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows;
 using BelveNex.Plugins.Terminal.Binders.Terminal;
+using BelveNex.Plugins.Terminal.Constructs;
+using BelveNex.Plugins.Terminal.Core;
 using BelveNex.Resources.Plugins;
 using BelveNex.Resources.Plugins.Terminal;
 
@@ -94,6 +97,40 @@ namespace BelveNex.Plugins.Terminal.Activities.Terminal
             }
             // Timeout and unit are shown even for conditions that have no text or cursor settings.
             sb.AppendFormat(R.ActivitySDTerminalWaitTextTimeOut, binder.Timeout, binder.TimeUnit);
+        }
+
+        /// <summary>
+        /// Waits in the session for the step's condition; the text found goes to the step's variable
+        /// when one is named.
+        /// </summary>
+        public override void Run(GenericBinder binder, IRuntimeContext context)
+        {
+            var p = (WaitForBinder)binder;
+            TerminalClient session = TerminalClient.FromSession(context, p.SessionName);
+            var arg = new TerminalConstruct
+            {
+                WaitFor = p.WaitFor,
+                text = p.Text,
+                bCaseSensitive = p.bchbCaseSensitive,
+                bWait_RegEx = p.bchbTextisre,
+                WaitScope = p.Scope,
+                cursorRow = Convert.ToInt32(p.CursorRow),
+                cursorCol = Convert.ToInt32(p.CursorColumn),
+                Timeout = p.Timeout,
+                Measure = p.TimeUnit
+            };
+            if (session.Settings.emultype == EmulatorType.Rebex)
+            {
+                new TerminalRebexWaitClient(arg, session.RebexTerminal).Wait(context);
+            }
+            else
+            {
+                new TerminalCybeleWaitClient(arg, session.CybeleTerminal).Wait(context);
+            }
+            if (!string.IsNullOrEmpty(p.Variable))
+            {
+                context.SetVariable(p.Variable, session.Settings.text);
+            }
         }
     }
 }
