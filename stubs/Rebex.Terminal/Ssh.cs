@@ -71,10 +71,7 @@ namespace Rebex.Net
         {
             using (var tcp = new TcpClient())
             {
-                IAsyncResult connecting = tcp.BeginConnect(host, port, null, null);
-                if (Timeout > 0 && !connecting.AsyncWaitHandle.WaitOne(Timeout))
-                    throw new TimeoutException("Connecting to " + host + ":" + port + " timed out.");
-                tcp.EndConnect(connecting);
+                Telnet.ConnectWithin(tcp, host, port, Timeout);
                 tcp.ReceiveTimeout = Timeout;
                 string identification = new StreamReader(tcp.GetStream()).ReadLine();
                 if (identification == null || !identification.StartsWith("SSH-", StringComparison.Ordinal))

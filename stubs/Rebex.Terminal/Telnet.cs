@@ -27,10 +27,7 @@ namespace Rebex.Net
             var tcp = new TcpClient();
             try
             {
-                IAsyncResult connecting = tcp.BeginConnect(host, port, null, null);
-                if (Timeout > 0 && !connecting.AsyncWaitHandle.WaitOne(Timeout))
-                    throw new TimeoutException("Connecting to " + host + ":" + port + " timed out.");
-                tcp.EndConnect(connecting);
+                ConnectWithin(tcp, host, port, Timeout);
             }
             catch
             {
@@ -40,6 +37,15 @@ namespace Rebex.Net
             tcp.SendTimeout = Timeout;
             client = tcp;
             return client;
+        }
+
+        /// <summary>Connects a TCP client to the host, giving up after the timeout in milliseconds (0: none).</summary>
+        internal static void ConnectWithin(TcpClient tcp, string host, int port, int timeout)
+        {
+            IAsyncResult connecting = tcp.BeginConnect(host, port, null, null);
+            if (timeout > 0 && !connecting.AsyncWaitHandle.WaitOne(timeout))
+                throw new TimeoutException("Connecting to " + host + ":" + port + " timed out.");
+            tcp.EndConnect(connecting);
         }
 
         /// <summary>Connects, when not yet connected, and starts the remote shell.</summary>
