@@ -522,11 +522,11 @@ namespace BelveNex.Plugins.Terminal.Core
             string content = null;
             foreach (string item in resultLen)
             {
-                content = content + item;
+                content = content + item.Trim();
             }
 
             // Counts the screen as blank when it is empty or exactly equals the prompt. Lines are
-            // not trimmed, so a padded screen of spaces does not count as blank.
+            // trimmed, so a padded screen of spaces counts as blank.
             bool empty = (String.IsNullOrEmpty(content) || String.Equals(content, RebexTerminal.tminfo.Prompt))? true: false;
             if (empty)
             {
