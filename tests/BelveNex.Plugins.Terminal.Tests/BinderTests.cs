@@ -188,6 +188,11 @@ namespace BelveNex.Plugins.Terminal.Tests
             Assert.Equal("********", loaded.Text);
             Assert.Equal("secret", loaded.RTempProtectedText);
             Assert.Equal("secret", new StepContext(Activity).Decrypt((string)resaved.Attribute("TEXT")));
+
+            // A protected step whose text was stored plain keeps that text and encrypts it on save.
+            var plain = Designer.Load<SendTextBinder>(Activity, "<AMTERMINAL SESSION=\"s1\" PROTECTTEXT=\"YES\" TEXT=\"secret\" />");
+            Assert.Equal("secret", plain.RTempProtectedText);
+            Assert.Equal("secret", new StepContext(Activity).Decrypt((string)Designer.Save(Activity, plain).Attribute("TEXT")));
         }
 
         [Fact]

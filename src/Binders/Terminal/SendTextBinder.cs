@@ -205,8 +205,8 @@ namespace BelveNex.Plugins.Terminal.Binders.Terminal
             IsTextProtected = p.GetBoolean(ParamProtectText, false);
             if (IsTextProtected == true)
             {
-                // Protected text that is not in encrypted form is ignored, so Text and
-                // TempProtectedText keep their previous values.
+                // Protected text that is missing is ignored, so Text and TempProtectedText keep
+                // their previous values.
                 if (context.IsEncrypted(p.GetString(ParamText)))
                 {
                     // The designer only ever sees the mask; the decrypted value is kept apart in
@@ -214,6 +214,13 @@ namespace BelveNex.Plugins.Terminal.Binders.Terminal
                     Text = mask;
                     string tmpString = p.GetString(ParamText);
                     TempProtectedText = context.Decrypt(tmpString);
+                }
+                else if (p.GetString(ParamText) != null)
+                {
+                    // Protected text stored in plain form is masked the same way and kept as it
+                    // is, so the next save encrypts it.
+                    Text = mask;
+                    TempProtectedText = p.GetString(ParamText);
                 }
 
             }
