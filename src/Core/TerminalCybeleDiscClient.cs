@@ -23,7 +23,7 @@ namespace BelveNex.Plugins.Terminal.Core
 
         public void Disconnect(IRuntimeContext context)
         {
-            CybeleTerminal.SetMainWndStatus("Disconnecting.." + CybeleTerminal.IPnPort);
+            if (CybeleTerminal != null) CybeleTerminal.SetMainWndStatus("Disconnecting.." + CybeleTerminal.IPnPort);
 
             try
             {
@@ -32,7 +32,7 @@ namespace BelveNex.Plugins.Terminal.Core
                     CybeleTerminal.Dispose();
                 }
 
-                else if(CybeleTerminal.Iobj != null)                
+                else if(CybeleTerminal != null)
                 {
                     CybeleTerminal.Dispose();
                 }

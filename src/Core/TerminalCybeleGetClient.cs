@@ -131,9 +131,8 @@ namespace BelveNex.Plugins.Terminal.Core
             if (row > 0) row--;
             if (endRow > 0) endRow--;
 
-            // A row equal to totalRows passes this check even though it is one past the last
-            // 0-based row.
-            if (row > totalRows || endRow > totalRows)
+            // A row equal to totalRows is one past the last 0-based row, so it is rejected too.
+            if (row >= totalRows || endRow >= totalRows)
             {
                 throw new ActivityException(
                     TerminalErrors.InvalidRange, R.ErrorInvalidRange);
@@ -157,9 +156,8 @@ namespace BelveNex.Plugins.Terminal.Core
             }
             else if (row == endRow)
             {
-                // On a single row, equal begin and end columns give an empty result rather than
-                // one character.
-                if (endColumn > startColumn)
+                // On a single row, equal begin and end columns give the one character there.
+                if (endColumn >= startColumn)
                 {
                     // With 80 columns, row 1, columns 5 to 10, this reads positions 85 to 90.
                     int start = (row * totalColumns) + startColumn;
@@ -179,9 +177,9 @@ namespace BelveNex.Plugins.Terminal.Core
         private string GetStartRow(int row, int startColumn, int totalColumns)
         {
             int start = (row * totalColumns) + startColumn;
-            // The end position is start plus the remaining column count. With 80 columns and
-            // startColumn 5 on row 0, this reads positions 5 to 80.
-            int end = start + (totalColumns - startColumn);
+            // The end position is the last column of the row, inclusive. With 80 columns and
+            // startColumn 5 on row 0, this reads positions 5 to 79.
+            int end = start + (totalColumns - 1 - startColumn);
             return CybeleTerminal.Emulator.Display.GetText(start, end);
         }
 

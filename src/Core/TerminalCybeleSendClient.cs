@@ -120,6 +120,12 @@ namespace BelveNex.Plugins.Terminal.Core
 							}
 						}
 						SetInitCoord();
+						//the first prompt is still on the screen and in the history,
+						//so the second wait looks only at the text after the send.
+						ReleaseEvents();
+						CybeleTerminal.TerminalInfo.Scope = Scopes.NewTextScreen;
+						bPromptConditionMet = false;
+						RegisterEvents();
 						CheckPreCondition();
 						WaitProcess(context);
 						break;
@@ -132,6 +138,9 @@ namespace BelveNex.Plugins.Terminal.Core
 			}
 			catch
 			{
+				//a failed send or wait unregisters the events as well.
+				if(CybeleTerminal.TerminalInfo.promptWaitType != PromptWaitTypes.DoNotWaitPrompt)
+					ReleaseEvents();
 				throw;
 			}
 		}
@@ -220,7 +229,10 @@ namespace BelveNex.Plugins.Terminal.Core
 					DlgNullCheck(context);
 				}
 			}
-			catch{}
+			catch
+			{
+				throw;
+			}
 			//if public bool is false, means condition not met.
 			//throw exception missing default prompt
 			if(!bPromptConditionMet)
@@ -532,7 +544,7 @@ namespace BelveNex.Plugins.Terminal.Core
 			//string again for remaining text to send.
 			if(currType == 1)
 			{
-				Type(tagTxt.ToString());
+				Type("{" + tagTxt.ToString());
 			}
 			else
 			{
@@ -589,7 +601,9 @@ namespace BelveNex.Plugins.Terminal.Core
                 {
                 }
 			}
-			else if(uppescapeSequence.StartsWith("\\X1B")) //ESCape
+			//a hex number that does not parse, such as \X1B followed by more characters,
+			//goes on to the escape check below.
+			if(uppescapeSequence.StartsWith("\\X1B")) //ESCape
 			{
 				SendRepeatedKeys(uppescapeSequence.Replace("\\X1B", "\x1b"), numOfrepeat);
 				return;
@@ -749,37 +763,37 @@ namespace BelveNex.Plugins.Terminal.Core
 			else if(uppescapeSequence == "F24")
 				SendRepeatedKeys(AidKey.PF24, numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD0")
-				SendRepeatedKeys(string.Format("{0}", '`'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '0'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD1")
-				SendRepeatedKeys(string.Format("{0}", 'a'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '1'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD2")
-				SendRepeatedKeys(string.Format("{0}", 'b'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '2'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD3")
-				SendRepeatedKeys(string.Format("{0}", 'c'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '3'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD4")
-				SendRepeatedKeys(string.Format("{0}", 'd'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '4'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD5")
-				SendRepeatedKeys(string.Format("{0}", 'e'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '5'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD6")
-				SendRepeatedKeys(string.Format("{0}", 'f'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '6'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD7")
-				SendRepeatedKeys(string.Format("{0}", 'g'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '7'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD8")
-				SendRepeatedKeys(string.Format("{0}", 'h'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '8'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD9")
-				SendRepeatedKeys(string.Format("{0}", 'i'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '9'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD*")
-				SendRepeatedKeys(string.Format("{0}", 'j'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '*'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD+")
-				SendRepeatedKeys(string.Format("{0}", 'k'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '+'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPADSEP")
-				SendRepeatedKeys(string.Format("{0}", 'l'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", ','), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD-")
-				SendRepeatedKeys(string.Format("{0}", 'm'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '-'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD.")
-				SendRepeatedKeys(string.Format("{0}", 'n'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '.'), numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD/")
-				SendRepeatedKeys(string.Format("{0}", 'o'), numOfrepeat);
+				SendRepeatedKeys(string.Format("{0}", '/'), numOfrepeat);
 			//TN_KEYs
 			else if(uppescapeSequence == "TN_KEY_ATTN")
 				SendRepeatedKeys(AidKey.ATTN, numOfrepeat);

@@ -99,86 +99,94 @@ namespace BelveNex.Plugins.Terminal.Core
             //在session內容顯示IP-nPort等待中
             CybeleTerminal.SetMainWndStatus("Waiting.." + CybeleTerminal.IPnPort);
 
-            switch (CybeleTerminal.TerminalInfo.WaitFor)
+            // The handlers are released in finally, so a wait that times out or throws leaves
+            // none attached to the emulator.
+            try
             {
-                case WaitFors.TextAppear:
-                    // Must run before the handler is registered, because the handler reads initrow
-                    // and initcol.
-                    SetCoordinate();
-                    RegisterEvent(Wait_TextAppear);
-                    // The initial check runs only for Anywhere scope. A scoped wait is met only
-                    // after a screen change fires the handler, even if the text is already shown.
-                    if (CybeleTerminal.TerminalInfo.WaitScope == WaitScopes.Anywhere)
-                    {
-                        CheckTextAppear();
-                    }
-                    break;
-                case WaitFors.TextDisappear:
-                    RegisterEvent(Wait_TextDisappear);
-                    // Events fire only on change, so the current screen is tested first. Otherwise
-                    // a condition that already holds would wait for an unrelated update.
-                    CheckTextDisappear();
-                    break;
-                case WaitFors.CursorMovedto:
-                    RegisterEmulatorEvent(Wait_CursorMovedto);
-                    CheckCursorMovedTo();
-                    break;
-                case WaitFors.CursorMovedOutof:
-                    RegisterEmulatorEvent(Wait_CursorMovedOutof);
-                    CheckCursorMovedOutof();
-                    break;
-                case WaitFors.BlankScreen:
-                    RegisterEmulatorEvent(Wait_BlankScreen);
-                    // Uses IsScreenEmpty for the starting state. Later changes go through
-                    // Wait_BlankScreen, which also accepts a screen equal to the prompt.
-                    if (CybeleTerminal.Iobj.IsScreenEmpty())
-                    {
-                        bPromptConditionMet = true;
-                    }
-                    break;
-                case WaitFors.ScreenContainText:
-                    SetCoordinate();
-                    RegisterEvent(Wait_ScreenContainText);
-                    if (CybeleTerminal.TerminalInfo.WaitScope == WaitScopes.Anywhere)
-                    {
-                        CheckScreenContainText();
-                    }
-                    break;
-                case WaitFors.DefaultPrompt:
-                    // A default prompt wait needs a configured prompt. An empty one would match
-                    // any screen through Contains.
-                    if (String.IsNullOrEmpty(CybeleTerminal.TerminalInfo.Prompt))
-                    {
-                        throw new ActivityException(TerminalErrors.MissingDefaultPrompt, R.ErrorDefaultPrompt);
-                    }
-                    RegisterEvent(Wait_DefaultPrompt);
-                    CheckDefaultPrompt();
-                    break;
-            }
-            // Pumps once so events queued by the registration and initial check are handled before
-            // polling starts.
-            context.PumpMessages();
-
-            if (WaitProcess(context))
-            {
-                // Only the text waits return the captured screen text. Every other wait leaves the
-                // text empty.
-                if (CybeleTerminal.TerminalInfo.WaitFor == WaitFors.TextAppear|| CybeleTerminal.TerminalInfo.WaitFor == WaitFors.ScreenContainText)
+                switch (CybeleTerminal.TerminalInfo.WaitFor)
                 {
-                    CybeleTerminal.TerminalInfo.text = text;
+                    case WaitFors.TextAppear:
+                        // Must run before the handler is registered, because the handler reads initrow
+                        // and initcol.
+                        SetCoordinate();
+                        RegisterEvent(Wait_TextAppear);
+                        // The initial check runs only for Anywhere scope. A scoped wait is met only
+                        // after a screen change fires the handler, even if the text is already shown.
+                        if (CybeleTerminal.TerminalInfo.WaitScope == WaitScopes.Anywhere)
+                        {
+                            CheckTextAppear();
+                        }
+                        break;
+                    case WaitFors.TextDisappear:
+                        RegisterEvent(Wait_TextDisappear);
+                        // Events fire only on change, so the current screen is tested first. Otherwise
+                        // a condition that already holds would wait for an unrelated update.
+                        CheckTextDisappear();
+                        break;
+                    case WaitFors.CursorMovedto:
+                        RegisterEmulatorEvent(Wait_CursorMovedto);
+                        CheckCursorMovedTo();
+                        break;
+                    case WaitFors.CursorMovedOutof:
+                        RegisterEmulatorEvent(Wait_CursorMovedOutof);
+                        CheckCursorMovedOutof();
+                        break;
+                    case WaitFors.BlankScreen:
+                        RegisterEmulatorEvent(Wait_BlankScreen);
+                        // Uses IsScreenEmpty for the starting state. Later changes go through
+                        // Wait_BlankScreen, which also accepts a screen equal to the prompt.
+                        if (CybeleTerminal.Iobj.IsScreenEmpty())
+                        {
+                            bPromptConditionMet = true;
+                        }
+                        break;
+                    case WaitFors.ScreenContainText:
+                        SetCoordinate();
+                        RegisterEvent(Wait_ScreenContainText);
+                        if (CybeleTerminal.TerminalInfo.WaitScope == WaitScopes.Anywhere)
+                        {
+                            CheckScreenContainText();
+                        }
+                        break;
+                    case WaitFors.DefaultPrompt:
+                        // A default prompt wait needs a configured prompt. An empty one would match
+                        // any screen through Contains.
+                        if (String.IsNullOrEmpty(CybeleTerminal.TerminalInfo.Prompt))
+                        {
+                            throw new ActivityException(TerminalErrors.MissingDefaultPrompt, R.ErrorDefaultPrompt);
+                        }
+                        RegisterEvent(Wait_DefaultPrompt);
+                        CheckDefaultPrompt();
+                        break;
+                }
+                // Pumps once so events queued by the registration and initial check are handled before
+                // polling starts.
+                context.PumpMessages();
+
+                if (WaitProcess(context))
+                {
+                    // Only the text waits return the captured screen text. Every other wait leaves the
+                    // text empty.
+                    if (CybeleTerminal.TerminalInfo.WaitFor == WaitFors.TextAppear|| CybeleTerminal.TerminalInfo.WaitFor == WaitFors.ScreenContainText)
+                    {
+                        CybeleTerminal.TerminalInfo.text = text;
+                    }
+                    else
+                    {
+                        CybeleTerminal.TerminalInfo.text = "";
+                    }
                 }
                 else
                 {
-                    CybeleTerminal.TerminalInfo.text = "";
+                    throw new ActivityException(TerminalErrors.TextArrive, R.ErrorTextArrive);
                 }
-            }
-            else
-            {
-                throw new ActivityException(TerminalErrors.TextArrive, R.ErrorTextArrive);
-            }
 
-            CybeleTerminal.Emulator.Display.Refresh();
-            ReleaseEvents(context);
+                CybeleTerminal.Emulator.Display.Refresh();
+            }
+            finally
+            {
+                ReleaseEvents(context);
+            }
         }
 
         /// <summary>
