@@ -75,39 +75,47 @@ namespace BelveNex.Plugins.Terminal.Core
             RebexTerminal.TerminalRuntimeUI.DataReceived += new DataReceivedEventHandler(Connect_DataReceived);
             RebexTerminal.SetMainWndStatus("Connecting..");
 
-            // Any type other than "TCP/IP" or "SSH" is treated as a serial port name.
-            switch (RebexTerminal.tminfo.ConnectionType)
+            try
             {
-                case "TCP/IP":
-                    ConnectTelnet(context);
-                    break;
-                case "SSH":
-                    ConnectSSH(context);
-                    break;
-                default:
-                    ConnectCOM(context);
-                    break;
+                // Any type other than "TCP/IP" or "SSH" is treated as a serial port name.
+                switch (RebexTerminal.tminfo.ConnectionType)
+                {
+                    case "TCP/IP":
+                        ConnectTelnet(context);
+                        break;
+                    case "SSH":
+                        ConnectSSH(context);
+                        break;
+                    default:
+                        ConnectCOM(context);
+                        break;
+                }
+
+                String strIPnPort = RebexTerminal.tminfo.hostname + ":" + RebexTerminal.tminfo.port;
+                RebexTerminal.IPnPort = strIPnPort;
+                RebexTerminal.SetMainWndStatus(strIPnPort);
+
+                // Show is called before collapsing so the window exists even when it is meant to stay
+                // hidden.
+                RebexTerminal.Show();
+                if (!RebexTerminal.tminfo.bShowTerminal)
+                {
+                    RebexTerminal.Visibility = Visibility.Collapsed;
+                }
+
+                if (RebexTerminal.tminfo.bWaitPrompt)
+                {
+                    WaitPrompt(context);
+                }
+            }
+            catch
+            {
+                // A failed connect or prompt wait detaches the prompt handler as well.
+                RebexTerminal.TerminalRuntimeUI.DataReceived -= new DataReceivedEventHandler(Connect_DataReceived);
+                throw;
             }
 
-            String strIPnPort = RebexTerminal.tminfo.hostname + ":" + RebexTerminal.tminfo.port;
-            RebexTerminal.IPnPort = strIPnPort;
-            RebexTerminal.SetMainWndStatus(strIPnPort);
-
-            // Show is called before collapsing so the window exists even when it is meant to stay
-            // hidden.
-            RebexTerminal.Show();
-            if (!RebexTerminal.tminfo.bShowTerminal)
-            {
-                RebexTerminal.Visibility = Visibility.Collapsed;
-            }
-
-            if (RebexTerminal.tminfo.bWaitPrompt)
-            {
-                WaitPrompt(context);
-            }
-
-            // Swaps the prompt handler for the dialog's normal handler once connecting is done;
-            // this step is skipped if WaitPrompt throws.
+            // Swaps the prompt handler for the dialog's normal handler once connecting is done.
             RebexTerminal.TerminalRuntimeUI.DataReceived -= new DataReceivedEventHandler(Connect_DataReceived);
             RebexTerminal.TerminalRuntimeUI.DataReceived += new DataReceivedEventHandler(RebexTerminal.TerminalRuntimeUI_DataReceived);
         }
@@ -198,15 +206,12 @@ namespace BelveNex.Plugins.Terminal.Core
                 DlgNullCheck(context);
             }
 
-            // On failure the client is disposed; an error is raised only when the connect thread
-            // has ended, so a plain timeout or abort returns without throwing.
+            // On failure the client is disposed and a connection error is raised, whether the
+            // connect thread has ended or the wait timed out or was aborted.
             if (!state.Connected)
             {
                 RebexTerminal.cs.sshclient.Dispose();
-                if (bTerminateThread)
-                {
-                    throw new ActivityException(TerminalErrors.SetConnection, R.ErrorSetConnection);
-                }
+                throw new ActivityException(TerminalErrors.SetConnection, R.ErrorSetConnection);
             }
         }
 

@@ -119,11 +119,11 @@ namespace BelveNex.Plugins.Terminal.Core
                 }
                 else if (RebexTerminal.cs.factory == null)
                 {
+                    RebexTerminal.Dispose();
                     throw new ActivityException(TerminalErrors.SessionNotFound, R.ErrorSessionNotFound);
                 }
 
-                // The dialog is disposed after the port, so it is skipped when there was no
-                // factory.
+                // The dialog is disposed after the port; without a factory it was disposed above.
                 if (RebexTerminal != null)
                 {
                     RebexTerminal.Dispose();

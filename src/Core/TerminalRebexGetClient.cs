@@ -70,9 +70,9 @@ namespace BelveNex.Plugins.Terminal.Core
                     break;
 
                 case GetTextTypes.SpecificLine:
-                    // The specific line is used as given, with no one-based adjustment, unlike the
-                    // range case.
-                    RebexTerminal.tminfo.row = RebexTerminal.tminfo.sline;
+                    // The specific line is one-based, as in the range case; a value of 0 is kept and
+                    // reads the first line, the same as 1.
+                    RebexTerminal.tminfo.row = RebexTerminal.tminfo.sline > 0 ? RebexTerminal.tminfo.sline - 1 : RebexTerminal.tminfo.sline;
                     RebexTerminal.tminfo.col = 0;
                     RebexTerminal.tminfo.width = RebexTerminal.TerminalRuntimeUI.Screen.Columns;
                     RebexTerminal.tminfo.height = 1;
@@ -167,10 +167,10 @@ namespace BelveNex.Plugins.Terminal.Core
                     for (Int32 i = RebexTerminal.tminfo.brow; i <= RebexTerminal.tminfo.erow; i++)
                     {
                         // Multi-row ranges run from bcol to the line end on the first row, whole
-                        // lines in between, and up to ecol on the last row, assuming 80 columns.
+                        // lines in between, and up to ecol on the last row, over the screen's width.
                         if (i == RebexTerminal.tminfo.brow)
                         {
-                            content = RebexTerminal.TerminalRuntimeUI.Screen.GetRegionText(col, (i - 1), (80 - RebexTerminal.tminfo.bcol + 1), 1);
+                            content = RebexTerminal.TerminalRuntimeUI.Screen.GetRegionText(col, (i - 1), (RebexTerminal.TerminalRuntimeUI.Screen.Columns - RebexTerminal.tminfo.bcol + 1), 1);
                         }
                         else if (i == RebexTerminal.tminfo.erow)
                         {
@@ -178,7 +178,7 @@ namespace BelveNex.Plugins.Terminal.Core
                         }
                         else
                         {
-                            content = RebexTerminal.TerminalRuntimeUI.Screen.GetRegionText(0, (i - 1), 80, 1);
+                            content = RebexTerminal.TerminalRuntimeUI.Screen.GetRegionText(0, (i - 1), RebexTerminal.TerminalRuntimeUI.Screen.Columns, 1);
                         }
                         lstCont.Add(content[0].TrimEnd());
                     }

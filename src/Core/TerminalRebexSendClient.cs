@@ -146,8 +146,9 @@ namespace BelveNex.Plugins.Terminal.Core
 					#endregion
 
 					#region wait before and after send
-					// The coordinates are taken again after the send, so the second wait looks
-					// past the first prompt rather than matching it again.
+					// The coordinates are taken again after the send, and the second wait checks the
+					// new text from there whatever the scope, so it looks past the first prompt,
+					// which is still on the screen and in the history, rather than matching it again.
 					case PromptWaitTypes.BeforeandAfterText:
 						{
 							// get cur position
@@ -172,6 +173,11 @@ namespace BelveNex.Plugins.Terminal.Core
 							// get cur position
 							SetInitCoord();
 
+							ReleaseEvents();
+							RebexTerminal.tminfo.Scope = Scopes.NewTextScreen;
+							bPromptConditionMet = false;
+							RegisterEvents();
+
 							// check predefined condition
 							CheckPreCondition();
 
@@ -183,13 +189,15 @@ namespace BelveNex.Plugins.Terminal.Core
 
 				RebexTerminal.SetMainWndStatus(RebexTerminal.IPnPort);
 
-				// This runs only after every wait succeeded. Events are released using the same
-				// Scope that chose the handler in RegisterEvents.
+				// Events are released using the same Scope that chose the handler in
+				// RegisterEvents, here after every wait succeeded and below after a failure.
 				if (RebexTerminal.tminfo.promptWaitType != PromptWaitTypes.DoNotWaitPrompt)
 					ReleaseEvents();
 			}
 			catch
 			{
+				if (RebexTerminal.tminfo.promptWaitType != PromptWaitTypes.DoNotWaitPrompt)
+					ReleaseEvents();
 				throw;
 			}
 		}
@@ -461,6 +469,7 @@ namespace BelveNex.Plugins.Terminal.Core
 			}
 			catch
 			{
+				throw;
 			}
 
 			// An abort without a match also ends up here and throws the missing-prompt error.
@@ -538,10 +547,10 @@ namespace BelveNex.Plugins.Terminal.Core
 					}
 				}
 
-				// For an unclosed brace, the collected text is sent without its opening '{'.
+				// For an unclosed brace, the collected text is sent with its opening '{'.
 				if (trans == 1) //false brace
 				{
-					RebexTerminal.TerminalRuntimeUI.SendToServer(escapeSequence);
+					RebexTerminal.TerminalRuntimeUI.SendToServer("{" + escapeSequence);
 				}
 			}
 		}
@@ -576,8 +585,8 @@ namespace BelveNex.Plugins.Terminal.Core
 			}
 
 			// A hex code sends one character with that value, for example "0x41" sends 'A'. If
-			// parsing or the conversion to char fails, the name falls through to the switch and,
-			// unless it matches a name there, is sent as typed.
+			// parsing or the conversion to char fails, the name goes on to the ESC check and the
+			// switch and, unless it matches there, is sent as typed.
 			if (modifiedSequence.StartsWith("0X") || modifiedSequence.StartsWith(@"\X"))
 			{
 				try
@@ -591,7 +600,7 @@ namespace BelveNex.Plugins.Terminal.Core
 				{
 				}
 			}
-			else if (modifiedSequence.StartsWith(@"\X1B"))
+			if (modifiedSequence.StartsWith(@"\X1B"))
 			{
 				SendRepeatedKeys(modifiedSequence.Replace(@"\X1B", "\x1b"), repeatCount);
 				return;
@@ -849,53 +858,54 @@ namespace BelveNex.Plugins.Terminal.Core
 				#endregion
 
 				#region Numeric
+				// A numpad key sends the character it types.
 				case "NUMPAD0":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.NumPad0), repeatCount);
+					SendRepeatedKeys("0", repeatCount);
 					break;
 				case "NUMPAD1":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.NumPad1), repeatCount);
+					SendRepeatedKeys("1", repeatCount);
 					break;
 				case "NUMPAD2":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.NumPad2), repeatCount);
+					SendRepeatedKeys("2", repeatCount);
 					break;
 				case "NUMPAD3":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.NumPad3), repeatCount);
+					SendRepeatedKeys("3", repeatCount);
 					break;
 				case "NUMPAD4":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.NumPad4), repeatCount);
+					SendRepeatedKeys("4", repeatCount);
 					break;
 				case "NUMPAD5":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.NumPad5), repeatCount);
+					SendRepeatedKeys("5", repeatCount);
 					break;
 				case "NUMPAD6":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.NumPad6), repeatCount);
+					SendRepeatedKeys("6", repeatCount);
 					break;
 				case "NUMPAD7":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.NumPad7), repeatCount);
+					SendRepeatedKeys("7", repeatCount);
 					break;
 				case "NUMPAD8":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.NumPad8), repeatCount);
+					SendRepeatedKeys("8", repeatCount);
 					break;
 				case "NUMPAD9":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.NumPad9), repeatCount);
+					SendRepeatedKeys("9", repeatCount);
 					break;
 				case "NUMPAD*":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.Multiply), repeatCount);
+					SendRepeatedKeys("*", repeatCount);
 					break;
 				case "NUMPAD+":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.Add), repeatCount);
+					SendRepeatedKeys("+", repeatCount);
 					break;
 				case "NUMPADSEP":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.Separator), repeatCount);
+					SendRepeatedKeys(",", repeatCount);
 					break;
 				case "NUMPAD-":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.Subtract), repeatCount);
+					SendRepeatedKeys("-", repeatCount);
 					break;
 				case "NUMPAD.":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.Decimal), repeatCount);
+					SendRepeatedKeys(".", repeatCount);
 					break;
 				case "NUMPAD/":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.Divide), repeatCount);
+					SendRepeatedKeys("/", repeatCount);
 					break;
 				#endregion
 

@@ -76,83 +76,89 @@ namespace BelveNex.Plugins.Terminal.Core
             // leaves "Waiting.." showing.
             RebexTerminal.SetMainWndStatus("Waiting.." + RebexTerminal.IPnPort);
 
-            switch (RebexTerminal.tminfo.WaitFor)
+            // Handlers are detached in finally, after a success as after a timeout or any other
+            // exception, so none stays attached to the terminal.
+            try
             {
-                case WaitFors.TextAppear:
-                    // Region must be fixed before the handler is attached, since the handler
-                    // validates and reads it on every data packet.
-                    this.SetCoordinate();
-                    RebexTerminal.TerminalRuntimeUI.DataReceived += Wait_TextAppear;
-                    // Only the whole-screen scope is checked right away. A cursor-relative scope
-                    // waits for new data, so text already on screen before the wait is not seen.
-                    if (RebexTerminal.tminfo.WaitScope == WaitScopes.Anywhere)
-                    {
-                        CheckTextAppear();
-                    }
-                    break;
-                case WaitFors.TextDisappear:
-                    RebexTerminal.TerminalRuntimeUI.DataReceived += Wait_TextDisappear;
-                    // Checked immediately because the text may already be absent, and then no
-                    // further data might arrive to trigger the handler.
-                    CheckTextDisappear();
-                    break;
-                case WaitFors.CursorMovedto:
-                    RebexTerminal.TerminalRuntimeUI.DataReceived += Wait_CursorMovedto;
-                    break;
-                case WaitFors.CursorMovedOutof:
-                    RebexTerminal.TerminalRuntimeUI.DataReceived += Wait_CursorMovedOutof;
-                    break;
-                case WaitFors.BlankScreen:
-                    // Driven by cursor changes rather than data, since clearing the screen may
-                    // move the cursor without the text check finding a match.
-                    RebexTerminal.TerminalRuntimeUI.CursorChanged += Wait_BlankScreen;
-                    break;
-                case WaitFors.ScreenContainText:
-                    this.SetCoordinate();
-                    RebexTerminal.TerminalRuntimeUI.DataReceived += Wait_ScreenContainText;
-                    if (RebexTerminal.tminfo.WaitScope == WaitScopes.Anywhere)
-                    {
-                        CheckScreenContainText();
-                    }
-                    break;
-                case WaitFors.DefaultPrompt:
-                    // Fails fast when no prompt is configured: an empty prompt would be contained
-                    // in any screen text and match at once.
-                    if(String.IsNullOrEmpty(RebexTerminal.tminfo.Prompt))
-                    {
-                        throw new ActivityException(TerminalErrors.MissingDefaultPrompt, R.ErrorDefaultPrompt);
-                    }
-                    RebexTerminal.TerminalRuntimeUI.DataReceived += Wait_DefaultPrompt;
-                    break;
-            }
-
-            // Lets queued terminal events run before polling begins, so data that arrived during
-            // setup is handled.
-            context.PumpMessages();
-
-            if (WaitProcess(context))
-            {
-                // Only the text modes keep the captured screen text as the step result; all other
-                // modes clear it.
-                if(RebexTerminal.tminfo.WaitFor == WaitFors.TextAppear || RebexTerminal.tminfo.WaitFor == WaitFors.ScreenContainText)
+                switch (RebexTerminal.tminfo.WaitFor)
                 {
-                    RebexTerminal.tminfo.text = tmpText;
-                } else
-                {
-                    RebexTerminal.tminfo.text = "";
+                    case WaitFors.TextAppear:
+                        // Region must be fixed before the handler is attached, since the handler
+                        // validates and reads it on every data packet.
+                        this.SetCoordinate();
+                        RebexTerminal.TerminalRuntimeUI.DataReceived += Wait_TextAppear;
+                        // Only the whole-screen scope is checked right away. A cursor-relative scope
+                        // waits for new data, so text already on screen before the wait is not seen.
+                        if (RebexTerminal.tminfo.WaitScope == WaitScopes.Anywhere)
+                        {
+                            CheckTextAppear();
+                        }
+                        break;
+                    case WaitFors.TextDisappear:
+                        RebexTerminal.TerminalRuntimeUI.DataReceived += Wait_TextDisappear;
+                        // Checked immediately because the text may already be absent, and then no
+                        // further data might arrive to trigger the handler.
+                        CheckTextDisappear();
+                        break;
+                    case WaitFors.CursorMovedto:
+                        RebexTerminal.TerminalRuntimeUI.DataReceived += Wait_CursorMovedto;
+                        break;
+                    case WaitFors.CursorMovedOutof:
+                        RebexTerminal.TerminalRuntimeUI.DataReceived += Wait_CursorMovedOutof;
+                        break;
+                    case WaitFors.BlankScreen:
+                        // Driven by cursor changes rather than data, since clearing the screen may
+                        // move the cursor without the text check finding a match.
+                        RebexTerminal.TerminalRuntimeUI.CursorChanged += Wait_BlankScreen;
+                        break;
+                    case WaitFors.ScreenContainText:
+                        this.SetCoordinate();
+                        RebexTerminal.TerminalRuntimeUI.DataReceived += Wait_ScreenContainText;
+                        if (RebexTerminal.tminfo.WaitScope == WaitScopes.Anywhere)
+                        {
+                            CheckScreenContainText();
+                        }
+                        break;
+                    case WaitFors.DefaultPrompt:
+                        // Fails fast when no prompt is configured: an empty prompt would be contained
+                        // in any screen text and match at once.
+                        if(String.IsNullOrEmpty(RebexTerminal.tminfo.Prompt))
+                        {
+                            throw new ActivityException(TerminalErrors.MissingDefaultPrompt, R.ErrorDefaultPrompt);
+                        }
+                        RebexTerminal.TerminalRuntimeUI.DataReceived += Wait_DefaultPrompt;
+                        break;
                 }
+
+                // Lets queued terminal events run before polling begins, so data that arrived during
+                // setup is handled.
+                context.PumpMessages();
+
+                if (WaitProcess(context))
+                {
+                    // Only the text modes keep the captured screen text as the step result; all other
+                    // modes clear it.
+                    if(RebexTerminal.tminfo.WaitFor == WaitFors.TextAppear || RebexTerminal.tminfo.WaitFor == WaitFors.ScreenContainText)
+                    {
+                        RebexTerminal.tminfo.text = tmpText;
+                    } else
+                    {
+                        RebexTerminal.tminfo.text = "";
+                    }
                 
-            }
-            else
-            {
-                // Only reached if WaitProcess returns false, which happens just for a WaitFor
-                // value outside the known cases.
-                throw new ActivityException(TerminalErrors.TextArrive, R.ErrorTextArrive);
+                }
+                else
+                {
+                    // Only reached if WaitProcess returns false, which happens just for a WaitFor
+                    // value outside the known cases.
+                    throw new ActivityException(TerminalErrors.TextArrive, R.ErrorTextArrive);
               
+                }
             }
-            // Handlers are detached only on success. Any exception above leaves them attached to
-            // the terminal.
-            this.ReleaseEvents(context);
+            finally
+            {
+                this.ReleaseEvents(context);
+            }
             // Re-attaches the dialog's own data handler after the wait.
             RebexTerminal.TerminalRuntimeUI.DataReceived += RebexTerminal.TerminalRuntimeUI_DataReceived;
             RebexTerminal.SetMainWndStatus(RebexTerminal.IPnPort);
