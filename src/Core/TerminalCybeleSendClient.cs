@@ -132,16 +132,17 @@ namespace BelveNex.Plugins.Terminal.Core
 				}
 				//client info bar back to normal.
 				CybeleTerminal.SetMainWndStatus(CybeleTerminal.IPnPort);
-				//release register events. unregister events.
-				if(CybeleTerminal.TerminalInfo.promptWaitType != PromptWaitTypes.DoNotWaitPrompt)
-					ReleaseEvents();
 			}
 			catch
 			{
-				//a failed send or wait unregisters the events as well.
+				throw;
+			}
+			finally
+			{
+				//release register events. unregister events,
+				//after a failed send or wait as well.
 				if(CybeleTerminal.TerminalInfo.promptWaitType != PromptWaitTypes.DoNotWaitPrompt)
 					ReleaseEvents();
-				throw;
 			}
 		}
 	

@@ -108,15 +108,14 @@ namespace BelveNex.Plugins.Terminal.Core
                     WaitPrompt(context);
                 }
             }
-            catch
+            finally
             {
-                // A failed connect or prompt wait detaches the prompt handler as well.
+                // The prompt handler is detached once connecting is done, and after a failed
+                // connect or prompt wait as well.
                 RebexTerminal.TerminalRuntimeUI.DataReceived -= new DataReceivedEventHandler(Connect_DataReceived);
-                throw;
             }
 
-            // Swaps the prompt handler for the dialog's normal handler once connecting is done.
-            RebexTerminal.TerminalRuntimeUI.DataReceived -= new DataReceivedEventHandler(Connect_DataReceived);
+            // The dialog's normal handler takes over from the prompt handler.
             RebexTerminal.TerminalRuntimeUI.DataReceived += new DataReceivedEventHandler(RebexTerminal.TerminalRuntimeUI_DataReceived);
         }
 

@@ -188,17 +188,17 @@ namespace BelveNex.Plugins.Terminal.Core
 				}
 
 				RebexTerminal.SetMainWndStatus(RebexTerminal.IPnPort);
-
-				// Events are released using the same Scope that chose the handler in
-				// RegisterEvents, here after every wait succeeded and below after a failure.
-				if (RebexTerminal.tminfo.promptWaitType != PromptWaitTypes.DoNotWaitPrompt)
-					ReleaseEvents();
 			}
 			catch
 			{
+				throw;
+			}
+			finally
+			{
+				// Events are released using the same Scope that chose the handler in
+				// RegisterEvents, after a success as after a failure.
 				if (RebexTerminal.tminfo.promptWaitType != PromptWaitTypes.DoNotWaitPrompt)
 					ReleaseEvents();
-				throw;
 			}
 		}
 
