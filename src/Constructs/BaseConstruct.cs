@@ -278,7 +278,7 @@ namespace BelveNex.Plugins.Terminal.Constructs
         /// <summary>
         /// Both results compare ordinally, with no culture rules; only the case handling differs.
         /// </summary>
-        public static StringComparison ConvertCaseSenstive(bool bchbCaseSensitive)
+        public static StringComparison ConvertCaseSensitive(bool bchbCaseSensitive)
         {
             StringComparison result;
             if (bchbCaseSensitive.Equals(true))

@@ -25,9 +25,9 @@ namespace BelveNex.Plugins.Terminal.Constructs
         /// <summary>
         /// The code is kept for later; nothing is thrown until ThrowException is called.
         /// </summary>
-        public HandleException(TerminalErrors NoErr)
+        public HandleException(TerminalErrors errorCode)
         {
-            ErrCode = NoErr;
+            ErrCode = errorCode;
         }
         /// <summary>
         /// Codes with no case below, including the one meant as "no error", return without

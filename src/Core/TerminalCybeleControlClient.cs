@@ -15,13 +15,13 @@ namespace BelveNex.Plugins.Terminal.Core
     /// </summary>
     public class TerminalCybeleControlClient : TerminalClient
     {
-        public TerminalCybeleControlClient(TerminalConstruct args, CybeleTerminalDialog dlg)
+        public TerminalCybeleControlClient(TerminalConstruct arg, CybeleTerminalDialog dlg)
         {
             CybeleTerminal = dlg;
 
-            CybeleTerminal.TerminalInfo.ControlAction = args.ControlAction;
-            CybeleTerminal.TerminalInfo.cursorRow = args.cursorRow;
-            CybeleTerminal.TerminalInfo.cursorCol = args.cursorCol;
+            CybeleTerminal.TerminalInfo.ControlAction = arg.ControlAction;
+            CybeleTerminal.TerminalInfo.cursorRow = arg.cursorRow;
+            CybeleTerminal.TerminalInfo.cursorCol = arg.cursorCol;
         }
 
         public void Control(IRuntimeContext context)

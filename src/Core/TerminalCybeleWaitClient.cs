@@ -32,22 +32,22 @@ namespace BelveNex.Plugins.Terminal.Core
         /// Copies the step's settings into the dialog's TerminalInfo, because every check and
         /// handler below reads TerminalInfo rather than the binder.
         /// </summary>
-        public TerminalCybeleWaitClient(TerminalConstruct binder, CybeleTerminalDialog dlg)
+        public TerminalCybeleWaitClient(TerminalConstruct arg, CybeleTerminalDialog dlg)
         {
             CybeleTerminal = dlg;
 
-            CybeleTerminal.TerminalInfo.WaitFor = binder.WaitFor;
-            CybeleTerminal.TerminalInfo.text = binder.text;
-            CybeleTerminal.TerminalInfo.bCaseSensitive = binder.bCaseSensitive;
-            CaseSensitive = binder.bCaseSensitive;
-            CybeleTerminal.TerminalInfo.bWait_RegEx = binder.bWait_RegEx;
-            CybeleTerminal.TerminalInfo.WaitScope = binder.WaitScope;
+            CybeleTerminal.TerminalInfo.WaitFor = arg.WaitFor;
+            CybeleTerminal.TerminalInfo.text = arg.text;
+            CybeleTerminal.TerminalInfo.bCaseSensitive = arg.bCaseSensitive;
+            CaseSensitive = arg.bCaseSensitive;
+            CybeleTerminal.TerminalInfo.bWait_RegEx = arg.bWait_RegEx;
+            CybeleTerminal.TerminalInfo.WaitScope = arg.WaitScope;
 
-            CybeleTerminal.TerminalInfo.cursorRow = binder.cursorRow;
-            CybeleTerminal.TerminalInfo.cursorCol = binder.cursorCol;
+            CybeleTerminal.TerminalInfo.cursorRow = arg.cursorRow;
+            CybeleTerminal.TerminalInfo.cursorCol = arg.cursorCol;
 
-            CybeleTerminal.TerminalInfo.Timeout = binder.Timeout;
-            CybeleTerminal.TerminalInfo.Measure = binder.Measure;
+            CybeleTerminal.TerminalInfo.Timeout = arg.Timeout;
+            CybeleTerminal.TerminalInfo.Measure = arg.Measure;
         }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace BelveNex.Plugins.Terminal.Core
             {
                 // Searches from the start of the whole screen. A match stores the full screen
                 // text, not just the matched part.
-                if (str.IndexOf(CybeleTerminal.TerminalInfo.text, 0, BaseConstruct.ConvertCaseSenstive(bCaseSensitive)) != -1)
+                if (str.IndexOf(CybeleTerminal.TerminalInfo.text, 0, BaseConstruct.ConvertCaseSensitive(bCaseSensitive)) != -1)
                 {
                     bPromptConditionMet = true;
                     text = str;
@@ -318,7 +318,7 @@ namespace BelveNex.Plugins.Terminal.Core
             }
             else
             {
-                if (str.IndexOf(CybeleTerminal.TerminalInfo.text, 0, BaseConstruct.ConvertCaseSenstive(bCaseSensitive)) == -1)
+                if (str.IndexOf(CybeleTerminal.TerminalInfo.text, 0, BaseConstruct.ConvertCaseSensitive(bCaseSensitive)) == -1)
                 {
                     bPromptConditionMet = true;
                 }
@@ -474,7 +474,7 @@ namespace BelveNex.Plugins.Terminal.Core
             }
             else
             {
-                if (str.IndexOf(CybeleTerminal.TerminalInfo.text, 0, BaseConstruct.ConvertCaseSenstive(bCaseSensitive)) != -1)
+                if (str.IndexOf(CybeleTerminal.TerminalInfo.text, 0, BaseConstruct.ConvertCaseSensitive(bCaseSensitive)) != -1)
                 {
                     bPromptConditionMet = true;
                     text = str;

@@ -18,14 +18,14 @@ namespace BelveNex.Plugins.Terminal.Core
         //----------------------------------------------------------------------------
         // Constructor (Control Terminal)
         //----------------------------------------------------------------------------
-        public TerminalRebexControlClient(TerminalConstruct args, RebexTerminalDialog arg)
+        public TerminalRebexControlClient(TerminalConstruct arg, RebexTerminalDialog dlg)
         {
-            RebexTerminal = arg;
+            RebexTerminal = dlg;
             // Copies the action and cursor target into the shared dialog settings that Control
             // reads.
-            RebexTerminal.tminfo.ControlAction = args.ControlAction;
-            RebexTerminal.tminfo.cursorRow = args.cursorRow;
-            RebexTerminal.tminfo.cursorCol = args.cursorCol;
+            RebexTerminal.tminfo.ControlAction = arg.ControlAction;
+            RebexTerminal.tminfo.cursorRow = arg.cursorRow;
+            RebexTerminal.tminfo.cursorCol = arg.cursorCol;
         }
 
         #endregion

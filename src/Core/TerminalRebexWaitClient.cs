@@ -222,7 +222,7 @@ namespace BelveNex.Plugins.Terminal.Core
             }
             else
             {
-                if (content.IndexOf(RebexTerminal.tminfo.text, 0, BaseConstruct.ConvertCaseSenstive(RebexTerminal.tminfo.bCaseSensitive)) != -1)
+                if (content.IndexOf(RebexTerminal.tminfo.text, 0, BaseConstruct.ConvertCaseSensitive(RebexTerminal.tminfo.bCaseSensitive)) != -1)
                 {
                     this.bPromptConditionMet = true;
                     tmpText = content;
@@ -272,7 +272,7 @@ namespace BelveNex.Plugins.Terminal.Core
             }
             else
             {
-                if (content.IndexOf(RebexTerminal.tminfo.text, 0, BaseConstruct.ConvertCaseSenstive(RebexTerminal.tminfo.bCaseSensitive)) == -1)
+                if (content.IndexOf(RebexTerminal.tminfo.text, 0, BaseConstruct.ConvertCaseSensitive(RebexTerminal.tminfo.bCaseSensitive)) == -1)
                 {
                     this.bPromptConditionMet = true;
                 }
@@ -435,7 +435,7 @@ namespace BelveNex.Plugins.Terminal.Core
             }
             else
             {
-                if (resultscreenstr.IndexOf(RebexTerminal.tminfo.text, 0, BaseConstruct.ConvertCaseSenstive(RebexTerminal.tminfo.bCaseSensitive)) != -1)
+                if (resultscreenstr.IndexOf(RebexTerminal.tminfo.text, 0, BaseConstruct.ConvertCaseSensitive(RebexTerminal.tminfo.bCaseSensitive)) != -1)
                 {
                     this.bPromptConditionMet = true;
                     tmpText = resultscreenstr;
@@ -609,15 +609,15 @@ namespace BelveNex.Plugins.Terminal.Core
             // The timeout is converted to milliseconds, and the loop counts 50 ms steps. Time
             // spent pumping messages is not counted, so the real wait can run longer than
             // configured.
-            int waitperioad = BaseConstruct.ConvertMeasure(RebexTerminal.tminfo.Timeout, RebexTerminal.tminfo.Measure, context);
-            while (millisecondpassed < waitperioad)
+            int waitPeriod = BaseConstruct.ConvertMeasure(RebexTerminal.tminfo.Timeout, RebexTerminal.tminfo.Measure, context);
+            while (millisecondpassed < waitPeriod)
             {
                 //If the prompt condition in met or the activity is aborted then we breakout of the loop
                 if (bPromptConditionMet || context.IsTaskAborting)
                 {
                     // Ends the loop after this pass, so a met condition still costs one more 50 ms
                     // sleep.
-                    millisecondpassed = waitperioad;
+                    millisecondpassed = waitPeriod;
                 }
                 Thread.Sleep(50);
                 millisecondpassed += 50;

@@ -58,8 +58,8 @@ namespace BelveNex.Plugins.Terminal.Tests
         {
             Assert.Equal(RegexOptions.None, BaseConstruct.ConvertRegEx(true));
             Assert.Equal(RegexOptions.IgnoreCase, BaseConstruct.ConvertRegEx(false));
-            Assert.Equal(StringComparison.Ordinal, BaseConstruct.ConvertCaseSenstive(true));
-            Assert.Equal(StringComparison.OrdinalIgnoreCase, BaseConstruct.ConvertCaseSenstive(false));
+            Assert.Equal(StringComparison.Ordinal, BaseConstruct.ConvertCaseSensitive(true));
+            Assert.Equal(StringComparison.OrdinalIgnoreCase, BaseConstruct.ConvertCaseSensitive(false));
         }
     }
 

@@ -18,7 +18,7 @@ namespace BelveNex.Plugins.Terminal.Binders.Terminal
         private const string ParamFlowcontrol = "FLOWCONTROL";
         private const string ParamShowTerminal = "SHOWTERMINALWINDOW";
         private const string ParamSession = "SESSION";
-        private const string ParamEmulatoin = "EMULATION";
+        private const string ParamEmulation = "EMULATION";
         private const string ParamResourceName = "RESOURCENAME";
         private const string ParamPrompt = "PROMPT";
         private const string ParamPromptIsre = "PROMPTISRE";
@@ -361,7 +361,7 @@ namespace BelveNex.Plugins.Terminal.Binders.Terminal
             }
             // Setting Emulation also updates IsTN, which shows the resource name field for TN3270
             // and TN5250.
-            Emulation = p.GetEnum(ParamEmulatoin, Emulations.ANSI, false);
+            Emulation = p.GetEnum(ParamEmulation, Emulations.ANSI, false);
             // Terminal - TELNET
             ResourceName = p.GetString(ParamResourceName);
             // Terminal - SEND
@@ -469,7 +469,7 @@ namespace BelveNex.Plugins.Terminal.Binders.Terminal
                 p.Set(ParamShowTerminal, "YES");
             }
             // Emulation is always written, even when it is the ANSI default.
-            p.Set(ParamEmulatoin, Emulation);
+            p.Set(ParamEmulation, Emulation);
             if (!string.IsNullOrEmpty(ResourceName) && (Emulation == Emulations.TN3270 || Emulation == Emulations.TN5250))
             {
                 p.Set(ParamResourceName, ResourceName);
