@@ -89,13 +89,13 @@ namespace BelveNex.Plugins.Terminal.Constructs
         }
 
         /// <summary>
-        /// Serial port resource name, stored in a field named com.
+        /// The device name a TN3270 or TN5250 session connects with.
         /// </summary>
-        private string com;
+        private string resourceName;
         public string resourcename
         {
-            get { return com; }
-            set { com = value; }
+            get { return resourceName; }
+            set { resourceName = value; }
         }
 
         private string name;
@@ -174,32 +174,32 @@ namespace BelveNex.Plugins.Terminal.Constructs
         /// <summary>
         /// brow, erow, bcol and ecol give the begin and end row and column of a screen region.
         /// </summary>
-        private int b_r;
+        private int beginRow;
         public int brow
         {
-            get { return b_r; }
-            set { b_r = value; }
+            get { return beginRow; }
+            set { beginRow = value; }
         }
 
-        private int e_r;
+        private int endRow;
         public int erow
         {
-            get { return e_r; }
-            set { e_r = value; }
+            get { return endRow; }
+            set { endRow = value; }
         }
 
-        private int b_c;
+        private int beginCol;
         public int bcol
         {
-            get { return b_c; }
-            set { b_c = value; }
+            get { return beginCol; }
+            set { beginCol = value; }
         }
 
-        private int e_c;
+        private int endCol;
         public int ecol
         {
-            get { return e_c; }
-            set { e_c = value; }
+            get { return endCol; }
+            set { endCol = value; }
         }
 
         /// <summary>
@@ -277,11 +277,11 @@ namespace BelveNex.Plugins.Terminal.Constructs
             set { ptype = value; }
         }
       
-        private GetTextTypes get;
+        private GetTextTypes getTextType;
         public GetTextTypes GetTextType
         {
-            get { return get; }
-            set { get = value; }
+            get { return getTextType; }
+            set { getTextType = value; }
         }
 
         private ControlActions control;
@@ -315,11 +315,11 @@ namespace BelveNex.Plugins.Terminal.Constructs
             set { emtype = value; }
         }
 
-        private Scopes sco;
+        private Scopes scope;
         public Scopes Scope
         {
-            get { return sco; }
-            set { sco = value; }
+            get { return scope; }
+            set { scope = value; }
         }
 
         private string log;
