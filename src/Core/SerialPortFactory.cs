@@ -29,7 +29,7 @@ namespace BelveNex.Plugins.Terminal.Core
         public VirtualTerminal StartVirtualTerminal()
         {
             // Defaults to 80 columns by 25 rows with default options.
-            return StartVirtualTerminal(null, 80, 25);
+            return StartVirtualTerminal(null, SerialPortShellChannel.DefaultTerminalWidth, SerialPortShellChannel.DefaultTerminalHeight);
         }
 
         /// <summary>
