@@ -143,7 +143,7 @@ namespace BelveNex.Plugins.Terminal
 
 			foreach(FieldInfo fi in enumValues) {
 				// The callback returns false to stop the walk early.
-				if(! enumEnum((IConvertible) fi.GetValue(null), fi)) break;
+				if(! enumEnum(fi.GetValue(null), fi)) break;
 			}
 		}
 
@@ -151,7 +151,7 @@ namespace BelveNex.Plugins.Terminal
 			FieldInfo[] enumValues = enumType.GetFields(BindingFlags.Static | BindingFlags.Public);
 
 			foreach(FieldInfo fi in enumValues) {
-				object obj = (IConvertible) fi.GetValue(null);
+				object obj = fi.GetValue(null);
 				// The first field the callback accepts wins. Null means none matched.
 				if(enumEnum(obj, fi)) return obj;
 			}

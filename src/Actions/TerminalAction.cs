@@ -26,14 +26,13 @@ namespace BelveNex.Plugins.Terminal.Actions
 
         protected override Type[] GetActivityOrder()
         {
-            Type[] activities = new Type[] { typeof(ConnectActivity),
+            return new Type[] { typeof(ConnectActivity),
                                 typeof(DisconnectActivity),
                                 typeof(SendTextActivity),
                                 typeof(GetTextActivity),
                                 typeof(WaitForActivity),
                                 typeof(ControlActivity)
  };
-            return activities;
         }
     }
 }

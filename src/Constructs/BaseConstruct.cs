@@ -97,7 +97,6 @@ namespace BelveNex.Plugins.Terminal.Constructs
         public static int ConvertMeasure(string timeout, TimeUnits timeunit, IRuntimeContext context)
         {            
             // The context parameter is not read here.
-            int result = 0;
             int mil = 1;
             // A unit with no case keeps the factor of 1 and is read as milliseconds.
             switch (timeunit)
@@ -115,8 +114,7 @@ namespace BelveNex.Plugins.Terminal.Constructs
                     mil = 3600000;
                     break;
             }
-            result = Convert.ToInt32(timeout) * mil;
-            return result;
+            return Convert.ToInt32(timeout) * mil;
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace BelveNex.Plugins.Terminal.Core
                             for (int j = 0; j < fs.Count; j++)
                             {
                                 Field f = fs[j];
-                                sw.Write(String.Format("{0}",(f.Data+System.Environment.NewLine)));
+                                sw.Write(f.Data+System.Environment.NewLine);
                             }
                         }
                     }
@@ -94,7 +94,6 @@ namespace BelveNex.Plugins.Terminal.Core
         /// </summary>
         public static int ConvertMeasure(string timeout, TimeUnits timeunit)
         {
-            int result = 0;
             int mil = 1;
             switch (timeunit)
             {
@@ -113,8 +112,7 @@ namespace BelveNex.Plugins.Terminal.Core
                 default:
                     break;
             }
-            result = Convert.ToInt32(timeout) * mil;
-            return result;
+            return Convert.ToInt32(timeout) * mil;
         }
 
         /// <summary>

@@ -244,7 +244,7 @@ namespace BelveNex.Plugins.Terminal.Core
 			//next time this term will be checked accurately.
 			bPromptConditionMet = false;
 			//refresh host frame
-			((Control)CybeleTerminal.Emulator.Display).Refresh();
+			CybeleTerminal.Emulator.Display.Refresh();
 			return(true);
 		}
 
@@ -401,7 +401,7 @@ namespace BelveNex.Plugins.Terminal.Core
 					for(int j = 0; j < curHisFld.Count; j++)
 					{
 						Field f= curHisFld[j];
-						bd.Append(string.Format("{0}", f.Data+"\r\n"));
+						bd.Append(f.Data+"\r\n");
 					}
 				}
 				string basStr = bd.ToString();
@@ -614,69 +614,69 @@ namespace BelveNex.Plugins.Terminal.Core
 			if(uppescapeSequence == "BS" || uppescapeSequence == "BACKSPACE" || uppescapeSequence == "BKSP")
 				SendRepeatedKeys(AidKey.BackSpace, numOfrepeat);
 			else if(uppescapeSequence == "NUL")
-				SendRepeatedKeys("\x0".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x0", numOfrepeat);
 			else if(uppescapeSequence == "SOH")
-				SendRepeatedKeys("\x1".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x1", numOfrepeat);
 			else if(uppescapeSequence == "STX")
-				SendRepeatedKeys("\x2".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x2", numOfrepeat);
 			else if(uppescapeSequence == "ETX")
-				SendRepeatedKeys("\x3".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x3", numOfrepeat);
 			else if(uppescapeSequence == "EOT")
-				SendRepeatedKeys("\x4".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x4", numOfrepeat);
 			else if(uppescapeSequence == "ENQ")
-				SendRepeatedKeys("\x5".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x5", numOfrepeat);
 			else if(uppescapeSequence == "ACK")
-				SendRepeatedKeys("\x6".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x6", numOfrepeat);
 			else if(uppescapeSequence == "BEL")
-				SendRepeatedKeys("\x7".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x7", numOfrepeat);
 			else if(uppescapeSequence == "BS")
-				SendRepeatedKeys("\x8".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x8", numOfrepeat);
 			else if(uppescapeSequence == "HT")
-				SendRepeatedKeys("\x9".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x9", numOfrepeat);
 			else if(uppescapeSequence == "LF")
-				SendRepeatedKeys("\xA".ToString(), numOfrepeat);
+				SendRepeatedKeys("\xA", numOfrepeat);
 			else if(uppescapeSequence == "VT")
-				SendRepeatedKeys("\xB".ToString(), numOfrepeat);
+				SendRepeatedKeys("\xB", numOfrepeat);
 			else if(uppescapeSequence == "FF")
-				SendRepeatedKeys("\xC".ToString(), numOfrepeat);
+				SendRepeatedKeys("\xC", numOfrepeat);
 			else if(uppescapeSequence == "CR")
-				SendRepeatedKeys("\xD".ToString(), numOfrepeat);
+				SendRepeatedKeys("\xD", numOfrepeat);
 			else if(uppescapeSequence == "SO")
-				SendRepeatedKeys("\xE".ToString(), numOfrepeat);
+				SendRepeatedKeys("\xE", numOfrepeat);
 			else if(uppescapeSequence == "SI")
-				SendRepeatedKeys("\xF".ToString(), numOfrepeat);
+				SendRepeatedKeys("\xF", numOfrepeat);
 			else if(uppescapeSequence == "DLE")
-				SendRepeatedKeys("\x10".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x10", numOfrepeat);
 			else if(uppescapeSequence == "DC1")
-				SendRepeatedKeys("\x11".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x11", numOfrepeat);
 			else if(uppescapeSequence == "DC2")
-				SendRepeatedKeys("\x12".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x12", numOfrepeat);
 			else if(uppescapeSequence == "DC3")
-				SendRepeatedKeys("\x13".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x13", numOfrepeat);
 			else if(uppescapeSequence == "DC4")
-				SendRepeatedKeys("\x14".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x14", numOfrepeat);
 			else if(uppescapeSequence == "NAK")
-				SendRepeatedKeys("\x15".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x15", numOfrepeat);
 			else if(uppescapeSequence == "SYN")
-				SendRepeatedKeys("\x16".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x16", numOfrepeat);
 			else if(uppescapeSequence == "ETB")
-				SendRepeatedKeys("\x17".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x17", numOfrepeat);
 			else if(uppescapeSequence == "CAN")
-				SendRepeatedKeys("\x18".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x18", numOfrepeat);
 			else if(uppescapeSequence == "EM")
-				SendRepeatedKeys("\x19".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x19", numOfrepeat);
 			else if(uppescapeSequence == "SUB")
-				SendRepeatedKeys("\x1A".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x1A", numOfrepeat);
 			else if(uppescapeSequence == "ESC")
 				SendRepeatedKeys(AidKey.Clear, numOfrepeat);
 			else if(uppescapeSequence == "FS")
-				SendRepeatedKeys("\x1C".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x1C", numOfrepeat);
 			else if(uppescapeSequence == "GS")
-				SendRepeatedKeys("\x1D".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x1D", numOfrepeat);
 			else if(uppescapeSequence == "RS")
-				SendRepeatedKeys("\x1E".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x1E", numOfrepeat);
 			else if(uppescapeSequence == "US")
-				SendRepeatedKeys("\x1f".ToString(), numOfrepeat);
+				SendRepeatedKeys("\x1f", numOfrepeat);
 			else if(uppescapeSequence == "DELETE" || uppescapeSequence == "DEL")
 				SendRepeatedKeys("{Delete}", numOfrepeat);
 			else if(uppescapeSequence == "DOWN")
@@ -696,7 +696,7 @@ namespace BelveNex.Plugins.Terminal.Core
 			else if(uppescapeSequence == "LEFT")
 				SendRepeatedKeys("{Left}", numOfrepeat);
 			else if(uppescapeSequence == "NUMLOCK")
-				SendRepeatedKeys(string.Format("{0}", '\x90'), numOfrepeat);
+				SendRepeatedKeys("\x90", numOfrepeat);
 			else if(uppescapeSequence == "PGDN")
 				SendRepeatedKeys(AidKey.PgDn, numOfrepeat);
 			else if(uppescapeSequence == "PGUP")
@@ -710,7 +710,7 @@ namespace BelveNex.Plugins.Terminal.Core
 			else if(uppescapeSequence == "RIGHT")
 				SendRepeatedKeys("{Right}", numOfrepeat);
 			else if(uppescapeSequence == "SCROLLLOCK")
-				SendRepeatedKeys(string.Format("{0}", '\x91'), numOfrepeat);
+				SendRepeatedKeys("\x91", numOfrepeat);
 			else if(uppescapeSequence == "TAB")
 				SendRepeatedKeys("{NextField}", numOfrepeat);
 			else if(uppescapeSequence == "UP")
@@ -764,37 +764,37 @@ namespace BelveNex.Plugins.Terminal.Core
 			else if(uppescapeSequence == "F24")
 				SendRepeatedKeys(AidKey.PF24, numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD0")
-				SendRepeatedKeys(string.Format("{0}", '0'), numOfrepeat);
+				SendRepeatedKeys("0", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD1")
-				SendRepeatedKeys(string.Format("{0}", '1'), numOfrepeat);
+				SendRepeatedKeys("1", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD2")
-				SendRepeatedKeys(string.Format("{0}", '2'), numOfrepeat);
+				SendRepeatedKeys("2", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD3")
-				SendRepeatedKeys(string.Format("{0}", '3'), numOfrepeat);
+				SendRepeatedKeys("3", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD4")
-				SendRepeatedKeys(string.Format("{0}", '4'), numOfrepeat);
+				SendRepeatedKeys("4", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD5")
-				SendRepeatedKeys(string.Format("{0}", '5'), numOfrepeat);
+				SendRepeatedKeys("5", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD6")
-				SendRepeatedKeys(string.Format("{0}", '6'), numOfrepeat);
+				SendRepeatedKeys("6", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD7")
-				SendRepeatedKeys(string.Format("{0}", '7'), numOfrepeat);
+				SendRepeatedKeys("7", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD8")
-				SendRepeatedKeys(string.Format("{0}", '8'), numOfrepeat);
+				SendRepeatedKeys("8", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD9")
-				SendRepeatedKeys(string.Format("{0}", '9'), numOfrepeat);
+				SendRepeatedKeys("9", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD*")
-				SendRepeatedKeys(string.Format("{0}", '*'), numOfrepeat);
+				SendRepeatedKeys("*", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD+")
-				SendRepeatedKeys(string.Format("{0}", '+'), numOfrepeat);
+				SendRepeatedKeys("+", numOfrepeat);
 			else if(uppescapeSequence == "NUMPADSEP")
-				SendRepeatedKeys(string.Format("{0}", ','), numOfrepeat);
+				SendRepeatedKeys(",", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD-")
-				SendRepeatedKeys(string.Format("{0}", '-'), numOfrepeat);
+				SendRepeatedKeys("-", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD.")
-				SendRepeatedKeys(string.Format("{0}", '.'), numOfrepeat);
+				SendRepeatedKeys(".", numOfrepeat);
 			else if(uppescapeSequence == "NUMPAD/")
-				SendRepeatedKeys(string.Format("{0}", '/'), numOfrepeat);
+				SendRepeatedKeys("/", numOfrepeat);
 			//TN_KEYs
 			else if(uppescapeSequence == "TN_KEY_ATTN")
 				SendRepeatedKeys(AidKey.ATTN, numOfrepeat);

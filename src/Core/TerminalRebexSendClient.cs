@@ -735,7 +735,7 @@ namespace BelveNex.Plugins.Terminal.Core
 				case "HELP":
 					// The Windows Forms Keys value is cast to a char and sent as that character,
 					// not as a terminal function-key sequence.
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.Help), repeatCount);
+					SendRepeatedKeys(((char)System.Windows.Forms.Keys.Help).ToString(), repeatCount);
 					break;
 
 				case "HOME":
@@ -751,7 +751,7 @@ namespace BelveNex.Plugins.Terminal.Core
 					break;
 
 				case "NUMLOCK":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.NumLock), repeatCount);
+					SendRepeatedKeys(((char)System.Windows.Forms.Keys.NumLock).ToString(), repeatCount);
 					break;
 
 				case "PGDN":
@@ -763,7 +763,7 @@ namespace BelveNex.Plugins.Terminal.Core
 					break;
 
 				case "PRTSC":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.PrintScreen), repeatCount);
+					SendRepeatedKeys(((char)System.Windows.Forms.Keys.PrintScreen).ToString(), repeatCount);
 					break;
 
 				case "RIGHT":
@@ -771,7 +771,7 @@ namespace BelveNex.Plugins.Terminal.Core
 					break;
 
 				case "SCROLLLOCK":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.Scroll), repeatCount);
+					SendRepeatedKeys(((char)System.Windows.Forms.Keys.Scroll).ToString(), repeatCount);
 					break;
 
 				case "TAB":
@@ -844,16 +844,16 @@ namespace BelveNex.Plugins.Terminal.Core
 					SendRepeatedKeys(FunctionKey.F20, repeatCount);
 					break;
 				case "F21":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.F21), repeatCount);
+					SendRepeatedKeys(((char)System.Windows.Forms.Keys.F21).ToString(), repeatCount);
 					break;
 				case "F22":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.F22), repeatCount);
+					SendRepeatedKeys(((char)System.Windows.Forms.Keys.F22).ToString(), repeatCount);
 					break;
 				case "F23":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.F23), repeatCount);
+					SendRepeatedKeys(((char)System.Windows.Forms.Keys.F23).ToString(), repeatCount);
 					break;
 				case "F24":
-					SendRepeatedKeys(String.Format("{0}", (char)System.Windows.Forms.Keys.F24), repeatCount);
+					SendRepeatedKeys(((char)System.Windows.Forms.Keys.F24).ToString(), repeatCount);
 					break;
 				#endregion
 
