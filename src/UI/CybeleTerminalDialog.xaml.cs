@@ -54,11 +54,11 @@ namespace BelveNex.Plugins.Terminal.UI
             get { return this.terminalInfo; }
             set { this.terminalInfo = value; }
         }
-        private IComApi _IntraObj;
+        private IComApi _Iobj;
         public IComApi Iobj
         {
-            get { return this._IntraObj; }
-            set { this._IntraObj = value; }
+            get { return this._Iobj; }
+            set { this._Iobj = value; }
         }
         private bool _IsClosing;
         public bool IsClosing 
